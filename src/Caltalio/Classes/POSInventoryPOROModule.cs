@@ -1,0 +1,14 @@
+namespace POSInventoryPOROModule
+{
+    public class POSInventoryPOROModule
+    {
+    }
+
+    public class DocumentType
+    {
+        public enum DocumentTypeEnum
+        {
+            MonthlyStockCounting = 10
+        }
+    }
+}

@@ -1,0 +1,3 @@
+public class UserControl_Footer : System.Web.UI.UserControl
+{
+}
