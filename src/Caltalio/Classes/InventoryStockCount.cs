@@ -44,13 +44,10 @@ namespace InventoryStockCount
         const int StatusSaved = 1;
         const int StatusApproved = 2;
 
-        int shopId;
-
         public int DocumentTypeId { get; set; }
 
         public StockCountMonthly(int shopId)
         {
-            this.shopId = shopId;
         }
 
         public void GetLastCountDate(CDBUtil dbUtil, MySqlConnection conn, int shopId, out DateTime lastCountDate)
