@@ -91,10 +91,12 @@ month_export()
             (5, 1, 1, 1, @month + INTERVAL 11 DAY), (6, 1, 1, 2, @month + INTERVAL 1 MONTH), (7, 2, 1, 2, @month);
         INSERT INTO DocDetail (DocumentID, ShopID, ProductID, ProductAmount) VALUES (1, 1, 1, 1000000), (1, 1, 2, 20),
             (2, 1, 1, 300000), (3, 1, 1, 50000), (4, 1, 2, 5.5), (5, 1, 1, 7000), (6, 1, 1, 9000), (7, 2, 1, 4000);"
-    [ "$(export_csv 0)" = "$header
+    local expected="$header
 1,M001,Flour,\"1,250.00\",0,0,kg
-2,M002,Sugar,14.50,0,0,bag" ] &&
-    grep -q 'Content-Disposition: attachment; filename="Monthly Stock Count.csv"' "$work/headers"
+2,M002,Sugar,14.50,0,0,bag"
+    [ "$(export_csv 0)" = "$expected" ] &&
+    grep -q 'Content-Disposition: attachment; filename="Monthly Stock Count.csv"' "$work/headers" &&
+    [ "$(export_csv "")" = "$expected" ]
 }
 
 document_export()

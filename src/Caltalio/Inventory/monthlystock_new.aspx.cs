@@ -279,7 +279,7 @@ public class Inventory_MonthlyStock : System.Web.UI.Page, System.Web.SessionStat
         DataTable dt = null;
 
         int shopId = int.Parse(ddlInv.SelectedValue);
-        int documentId = int.Parse(DocumentID.Value != null ? DocumentID.Value : "0");
+        int documentId = int.Parse(!string.IsNullOrEmpty(DocumentID.Value) ? DocumentID.Value : "0");
         if (documentId != 0)
         {
             bool bTemp = false;
